@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using MamClient2.ImportStation.Properties;
 
 namespace MamClient2.ImportStation
 {

@@ -1,16 +1,13 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using DevExpress.Utils;
 using Microsoft.Practices.CompositeUI.SmartParts;
 using Microsoft.Practices.CompositeUI.WinForms;
 using SandDockThemeLib;
 using MamClient2.Infrastructure.Interface;
-using MamClient2.Infrastructure.Interface.Events;
 using MamClient2.Infrastructure.Interface.PartHost;
 using TD.SandDock;
 using TD.SandDock.Rendering;
-using MamClient2.ImportStation.Properties;
 using Microsoft.Practices.ObjectBuilder;
 using MamClient2.EdiusAgent;
 using MamClient2.PartHostInterface;
