@@ -237,7 +237,7 @@ namespace MamClient2.ImportStation
                 return;
             // The manifest is written to a fixed name in the temp directory, so each package
             // import overwrites the previous one.
-            string tempFile = System.IO.Path.GetTempPath().ToString() + @"\DIRFILE.MAM";
+            string tempFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "DIRFILE.MAM");
             MakeDirStructFile(listFiles, listRootDirs, f.MainFile, tempFile);
             // The manifest is added after it is written so it goes up as an attachment alongside
             // the real files.
