@@ -163,15 +163,8 @@ namespace MamClient2.Shell
         /// <summary>Shows the lists whose id is given; returns the selected ids, or zeros on Cancel.</summary>
         private KeyValuePair<int, int> Pick(IWin32Window owner, string title, int? folderId, int? patternId)
         {
-            using (Form form = new Form())
+            using (Form form = Dialog("FolderPatternDialog", title, FormStartPosition.CenterParent))
             {
-                form.Name = "FolderPatternDialog";
-                form.Text = title;
-                form.FormBorderStyle = FormBorderStyle.FixedDialog;
-                form.MaximizeBox = false;
-                form.MinimizeBox = false;
-                form.ShowInTaskbar = false;
-                form.StartPosition = FormStartPosition.CenterParent;
 
                 int x = 12;
                 ListBox folderList = null, patternList = null;
@@ -190,6 +183,11 @@ namespace MamClient2.Shell
                     return new KeyValuePair<int, int>(0, 0);
                 return new KeyValuePair<int, int>(SelectedId(folderList), SelectedId(patternList));
             }
+        }
+
+        internal static Form Dialog(string name, string title, FormStartPosition position)
+        {
+            return new Form { Name = name, Text = title, FormBorderStyle = FormBorderStyle.FixedDialog, MaximizeBox = false, MinimizeBox = false, ShowInTaskbar = false, StartPosition = position };
         }
 
         private static ListBox AddList(Form form, string name, ref int x, IEnumerable<KeyValuePair<int, string>> items, int selectedId)
@@ -238,20 +236,14 @@ namespace MamClient2.Shell
     // The host's stand-in for a progress window: a non-modal form with a Cancel button.
     public class ProcessReporter : IProcessReporter
     {
-        private readonly Form _form = new Form();
+        private readonly Form _form;
         private readonly Label _label = new Label();
         private readonly ProgressBar _bar = new ProgressBar();
         private bool _closing;
 
         public ProcessReporter(string title, int count)
         {
-            _form.Name = "ProcessReporter";
-            _form.Text = title;
-            _form.FormBorderStyle = FormBorderStyle.FixedDialog;
-            _form.MaximizeBox = false;
-            _form.MinimizeBox = false;
-            _form.ShowInTaskbar = false;
-            _form.StartPosition = FormStartPosition.CenterScreen;
+            _form = FolderPatternDialogService.Dialog("ProcessReporter", title, FormStartPosition.CenterScreen);
             _form.ClientSize = new System.Drawing.Size(384, 96);
 
             _label.SetBounds(12, 9, 360, 20);

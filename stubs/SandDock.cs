@@ -326,7 +326,9 @@ namespace TD.SandDock
                 };
                 _menu.Items.Add(item);
             }
-            e.Cancel = _menu.Items.Count == 0;
+            // Only the tab strip offers the menu, not a right-click that a window's content left unhandled.
+            TabControl tabs = _menu.SourceControl as TabControl;
+            e.Cancel = _menu.Items.Count == 0 || (tabs != null && tabs.DisplayRectangle.Contains(tabs.PointToClient(Control.MousePosition)));
         }
 
         protected override void Dispose(bool disposing)
