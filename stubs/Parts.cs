@@ -229,12 +229,20 @@ namespace FolderPart
 
 namespace MaterialDetailPart
 {
-    [SmartPart]
-    public class MaterialView : UserControl
+    /// <summary>A plain panel that only names the part it stands in for.</summary>
+    public class PlainPart : UserControl
     {
-        public MaterialView()
+        protected PlainPart(string name)
         {
-            Controls.Add(new Label { Text = "素材信息", Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
+            Controls.Add(new Label { Text = name, Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
+        }
+    }
+
+    [SmartPart]
+    public class MaterialView : PlainPart
+    {
+        public MaterialView() : base("素材信息")
+        {
         }
     }
 }
@@ -242,11 +250,10 @@ namespace MaterialDetailPart
 namespace MaterialOperationHistoryPart
 {
     [SmartPart]
-    public class MatOpHistoryView : UserControl
+    public class MatOpHistoryView : MaterialDetailPart.PlainPart
     {
-        public MatOpHistoryView()
+        public MatOpHistoryView() : base("操作历史")
         {
-            Controls.Add(new Label { Text = "操作历史", Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
         }
     }
 }
@@ -254,11 +261,10 @@ namespace MaterialOperationHistoryPart
 namespace PlayerPart
 {
     [SmartPart]
-    public class PlayerView : UserControl
+    public class PlayerView : MaterialDetailPart.PlainPart
     {
-        public PlayerView()
+        public PlayerView() : base("播放器")
         {
-            Controls.Add(new Label { Text = "播放器", Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
         }
     }
 }

@@ -185,11 +185,6 @@ namespace TD.SandDock
             SelectedControl = selectedControl;
         }
 
-        public IList<DockControl> Controls
-        {
-            get { return _controls.AsReadOnly(); }
-        }
-
         public DockControl SelectedControl { get; set; }
 
         internal override IEnumerable<DockControl> AllControls
