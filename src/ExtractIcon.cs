@@ -7,6 +7,9 @@ namespace MamClient2.ImportStation {
         [DllImport("Shell32.dll")]
         private static extern int SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, uint cbfileInfo, SHGFI uFlags);
 
+        [DllImport("User32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         private struct SHFILEINFO {
             public IntPtr hIcon;
             public int iIcon;
@@ -63,9 +66,11 @@ namespace MamClient2.ImportStation {
                 }
             }
             else {
-                // FromHandle wraps the shell's handle without taking ownership, so the handle is
-                // not released here.
-                return System.Drawing.Icon.FromHandle(info.hIcon);
+                // FromHandle wraps the shell's handle without taking ownership, so the icon is
+                // copied and the shell's handle released here.
+                Icon icon = (Icon)System.Drawing.Icon.FromHandle(info.hIcon).Clone();
+                DestroyIcon(info.hIcon);
+                return icon;
             }
         }
     }

@@ -249,7 +249,7 @@ namespace MamClient2.ImportStation
                 return;
             Cursor.Current = Cursors.WaitCursor;
             Mam.Entity.Material defaultMatObj = null;
-            using (IProcessReporter reporter = WorkItem.Services.Get<IProcessReporterService>().CreateReporter(Resources.ImportFile, f.MainFile.Length))
+            using (IProcessReporter reporter = WorkItem.Services.Get<IProcessReporterService>().CreateReporter(Resources.ImportFile, 1))
             {
                 reporter.Next(f.MainFile);
                 if (!reporter.IsPendingCancel)
@@ -268,6 +268,12 @@ namespace MamClient2.ImportStation
                             MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                 }
+            }
+            // A main material that failed or was cancelled leaves nothing to attach to.
+            if (defaultMatObj == null)
+            {
+                Cursor.Current = Cursors.Default;
+                return;
             }
             // Every remaining path, including the manifest, is attached to the main material; the
             // main file is skipped by path comparison.

@@ -316,7 +316,7 @@ namespace MamClient2.ImportStation {
         }
         
         /// <summary>
-        ///   查找类似 我收藏的 (*.mam)|*.mam 的本地化字符串。
+        ///   查找类似 我 的本地化字符串。
         /// </summary>
         internal static string Me {
             get {

@@ -125,12 +125,13 @@ namespace MamClient2.ImportStation.Tests
             {
                 string mxf = s.File("card/CONTENTS/VIDEO/A.MXF"), xml = s.File("card/CONTENTS/CLIP/A.XML"), txt = s.File("card/readme.txt"), note = s.File("note.txt");
                 string card = Path.Combine(s.Dir, "card");
-                List<string> boxes = Run(s, v => { v.Add(new RealFolder(null, card)); v.Add(new RealFile(null, note)); Press(v, "okButton"); }, f =>
+                Action<Form> pick = f =>
                 {
                     ((ListBox)f.Controls["folderList"]).SelectedIndex = 1;
                     ((ListBox)f.Controls["patternList"]).SelectedIndex = 0;
                     Press(f, "okButton");
-                });
+                };
+                List<string> boxes = Run(s, v => { v.Add(new RealFolder(null, card)); v.Add(new RealFile(null, note)); Press(v, "okButton"); }, pick);
                 Assert.Single(boxes);
                 List<Mam.Entity.Material> mats = s.Server.Materials.OrderBy(m => m.Id).ToList();
                 Mam.Entity.Material main = mats[0];
@@ -146,6 +147,10 @@ namespace MamClient2.ImportStation.Tests
                 Assert.Equal(files.Select(p => p == note ? s.Dir : card), files.Select((p, k) => (string)x.Element("Dir" + k)));
 
                 Assert.Empty(Run(s, v => { v.Add(new RealFolder(null, Path.GetDirectoryName(xml))); Press(v, "okButton"); }));
+                Assert.Equal(mats.Count, s.Server.Materials.Count());
+
+                // A main file that fails leaves nothing to attach to: its error alone is shown.
+                Assert.Single(Run(s, v => { v.Add(new RealFolder(null, card)); Press(v, "okButton"); }, f => { File.Delete(mxf); pick(f); }));
                 Assert.Equal(mats.Count, s.Server.Materials.Count());
             }
         }
