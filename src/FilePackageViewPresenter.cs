@@ -93,8 +93,7 @@ namespace MamClient2.ImportStation
                 string findfile;
                 // If a VIDEO or CLIP folder has no .MXF, the search still carries on into its
                 // subfolders.
-                bool isGet = FindMainFile(subFolder, out findfile);
-                if (isGet)
+                if (FindMainFile(subFolder, out findfile))
                 {
                     mainFile = findfile;
                     return true;

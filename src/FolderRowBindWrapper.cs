@@ -12,14 +12,14 @@ namespace MamClient2.ImportStation
         IFolder _folder;
         ImageList _imgList;
 
-        public FolderRowBindWrapper(IFolder file)
+        public FolderRowBindWrapper(IFolder folder)
         {
             _imgList = new ImageList();
             _imgList.ColorDepth = ColorDepth.Depth32Bit;
             _imgList.ImageSize = new Size(16, 16);
             _imgList.Images.Add(Resources.closefolder);
 
-            _folder = file;
+            _folder = folder;
         }
 
         #region IFileRow Members
