@@ -205,17 +205,17 @@ namespace MamClient2.ImportStation
         [CommandHandler("ImportTapelessFile")]
         public void ImportTapelessFileCmd(object sender, EventArgs args)
         {
-            FilePackageView f = WorkItem.SmartParts.AddNew<FilePackageView>();
-            WorkItem.Workspaces["ModalWindows"].Show(f);
+            FilePackageView packageView = WorkItem.SmartParts.AddNew<FilePackageView>();
+            WorkItem.Workspaces["ModalWindows"].Show(packageView);
             // Cancelling the package dialog or leaving no main file ends the command before
             // anything is written.
-            if (f.DialogResult != DialogResult.OK || String.IsNullOrEmpty(f.MainFile))
+            if (packageView.DialogResult != DialogResult.OK || String.IsNullOrEmpty(packageView.MainFile))
                 return;
 
             List<string> listFiles = new List<string>();
             List<string> listRootDirs = new List<string>();
 
-            foreach (IBasicFile basicf in f.RootList)
+            foreach (IBasicFile basicf in packageView.RootList)
             {
                 // A loose file's root is its own directory; a folder contributes every file
                 // beneath it with that folder as root.
@@ -227,7 +227,7 @@ namespace MamClient2.ImportStation
                 else
                 {
                     IFolder folder = basicf as IFolder;
-                    AddFiles(folder, listFiles, folder, listRootDirs, f.MainFile);
+                    AddFiles(folder, listFiles, folder, listRootDirs, packageView.MainFile);
                 }
             }
 
@@ -238,7 +238,7 @@ namespace MamClient2.ImportStation
             // The manifest is written to a fixed name in the temp directory, so each package
             // import overwrites the previous one.
             string tempFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "DIRFILE.MAM");
-            MakeDirStructFile(listFiles, listRootDirs, f.MainFile, tempFile);
+            MakeDirStructFile(listFiles, listRootDirs, packageView.MainFile, tempFile);
             // The manifest is added after it is written so it goes up as an attachment alongside
             // the real files.
             listFiles.Add(tempFile);
@@ -251,20 +251,20 @@ namespace MamClient2.ImportStation
             Mam.Entity.Material defaultMatObj = null;
             using (IProcessReporter reporter = WorkItem.Services.Get<IProcessReporterService>().CreateReporter(Resources.ImportFile, 1))
             {
-                reporter.Next(f.MainFile);
+                reporter.Next(packageView.MainFile);
                 if (!reporter.IsPendingCancel)
                 {
                     try
                     {
                         // The main file is created first because every attachment below needs its
                         // folder id and material id.
-                        defaultMatObj = _materialService.CreateMaterial(f.MainFile, folderPatternIds.Key, folderPatternIds.Value, null);
+                        defaultMatObj = _materialService.CreateMaterial(packageView.MainFile, folderPatternIds.Key, folderPatternIds.Value, null);
                         FireMaterialUpdated(defaultMatObj);
                         FireWatchMaterialStatus(defaultMatObj);
                     }
                     catch (Exception ex)
                     {
-                        DevExpress.XtraEditors.XtraMessageBox.Show(f.MainFile + "\r\n" + ex.Message, Resources.ImportFileError,
+                        DevExpress.XtraEditors.XtraMessageBox.Show(packageView.MainFile + "\r\n" + ex.Message, Resources.ImportFileError,
                             MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                 }
@@ -279,7 +279,7 @@ namespace MamClient2.ImportStation
             // main file is skipped by path comparison.
             foreach (string matfile in listFiles)
             {
-                if (matfile != f.MainFile)
+                if (matfile != packageView.MainFile)
                 {
                     // Each attachment is tried on its own so one failure shows its path and error
                     // but does not stop the rest.
